@@ -25,7 +25,7 @@ namespace Edificar10.Controllers.EDI
                   new SqlParameter("@id_emp",id)
 
              };
-            DataTable datos = bd.Select(proc + "consulta", param, out error);
+            DataTable datos = bd.Select(proc + "consulta", param, ref error);
              
             return Request.CreateResponse(HttpStatusCode.OK, datos);
         }
@@ -43,7 +43,7 @@ namespace Edificar10.Controllers.EDI
                    new SqlParameter("@id_emp",id_emp)
 
              };
-            DataTable datos = bd.Select(proc + "consultas", param, out error);
+            DataTable datos = bd.Select(proc + "consultas", param, ref error);
             return Request.CreateResponse(HttpStatusCode.OK, datos);
         }
     }

@@ -22,7 +22,7 @@ namespace Edificar10.Controllers.EDI
                   new SqlParameter("@codusu",codusu),
                   new SqlParameter("@codmod",codmod),
              };
-            DataTable datos = bd.Select(proc + "permisos", param, out error);
+            DataTable datos = bd.Select(proc + "permisos", param, ref error);
             if (datos.Rows.Count > 0)
             {
                 string permiso = datos.Rows[0][0].ToString();

@@ -29,7 +29,7 @@ namespace Edificar10.Controllers.EDI
                   new SqlParameter("@opcion",opc),
                   
              };
-            DataTable datos = bd.Select(proc + "consulta", param, out error);
+            DataTable datos = bd.Select(proc + "consulta", param, ref error);
             return Request.CreateResponse(HttpStatusCode.OK, datos);
         }
 
@@ -40,7 +40,7 @@ namespace Edificar10.Controllers.EDI
                   new SqlParameter("@codperf",codperf)
              };
 
-            DataTable datos = bd.Select(proc + "det_consulta", param, out error);
+            DataTable datos = bd.Select(proc + "det_consulta", param, ref error);
             return Request.CreateResponse(HttpStatusCode.OK, datos);
         }
 
@@ -60,7 +60,7 @@ namespace Edificar10.Controllers.EDI
                   //siempre
                   new SqlParameter("@retorno",SqlDbType.Int){Direction=ParameterDirection.Output}
                  };
-                bd.Update(proc + "actualizar", param, out error);
+                bd.Update(proc + "actualizar", param, ref error);
                 string Resultado = param[4].Value + "";
                 return Resultado;
             }
@@ -74,7 +74,7 @@ namespace Edificar10.Controllers.EDI
                  new SqlParameter("@codperf",codperf),
                  new SqlParameter("@retorno",SqlDbType.Int){Direction=ParameterDirection.Output}
              };
-            bd.Delete(proc + "eliminar", param, out error);
+            bd.Delete(proc + "eliminar", param, ref error);
             string Resultado = param[1].Value + "";
             return Resultado;
         }
@@ -99,7 +99,7 @@ namespace Edificar10.Controllers.EDI
                   new SqlParameter("@modimp",perfil.modimp),
                   new SqlParameter("@codusu",perfil.codusu),
              };
-                bd.Update(proc + "det_actualizar", param, out error);
+                bd.Update(proc + "det_actualizar", param, ref error);
                 return "";
             }
             catch (Exception e) {
@@ -121,7 +121,7 @@ namespace Edificar10.Controllers.EDI
                   new SqlParameter("@codusu",codusu),
 
              };
-                bd.Update(proc + "det_asignar", param, out error);
+                bd.Update(proc + "det_asignar", param, ref error);
                 return "";
             }
             catch (Exception e)
@@ -158,7 +158,7 @@ namespace Edificar10.Controllers.EDI
         {
     
 
-            DataTable datos = bd.Select(procU + "consulta",null, out error);
+            DataTable datos = bd.Select(procU + "consulta",null, ref error);
             return Request.CreateResponse(HttpStatusCode.OK, datos);
         }
 
@@ -172,7 +172,7 @@ namespace Edificar10.Controllers.EDI
                  new SqlParameter("@id_emp",id_emp),
              };
 
-            DataTable datos = bd.Select(procU + "centros_consulta", param, out error);
+            DataTable datos = bd.Select(procU + "centros_consulta", param, ref error);
             return Request.CreateResponse(HttpStatusCode.OK, datos);
         }
 
@@ -200,7 +200,7 @@ namespace Edificar10.Controllers.EDI
                   //siempre
                   new SqlParameter("@retorno",SqlDbType.Int){Direction=ParameterDirection.Output}
                  };
-                bd.Update(procU + "actualizar", param, out error);
+                bd.Update(procU + "actualizar", param, ref error);
                 string Resultado = param[15].Value + "";
                 return Resultado;
             }
@@ -224,7 +224,7 @@ namespace Edificar10.Controllers.EDI
                   new SqlParameter("@id_emp",id_emp),
              };
 
-                bd.Update(procU + "centros_actualizar", param, out error);
+                bd.Update(procU + "centros_actualizar", param, ref error);
                 return "";
             }
             catch (Exception e)
@@ -245,7 +245,7 @@ namespace Edificar10.Controllers.EDI
                   new SqlParameter("@asociado",asociado),
                   
                  };
-                bd.Update(procU + "email", param, out error);
+                bd.Update(procU + "email", param, ref error);
                
                 return "";
             }
@@ -259,7 +259,7 @@ namespace Edificar10.Controllers.EDI
 
                  new SqlParameter("@codusr",codusr)
                   };
-            bd.Delete(procU + "eliminar", param, out error);
+            bd.Delete(procU + "eliminar", param, ref error);
             return "";
             
         }

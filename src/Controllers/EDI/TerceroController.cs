@@ -29,7 +29,7 @@ namespace Edificar10.Controllers.EDI
                   new SqlParameter("@id_emp",id_emp)
 
              };
-            DataTable datos = bd.Select(proc + "consulta", param, out error);
+            DataTable datos = bd.Select(proc + "consulta", param, ref error);
             return Request.CreateResponse(HttpStatusCode.OK, datos);
         }
 
@@ -44,7 +44,7 @@ namespace Edificar10.Controllers.EDI
                  new SqlParameter("@id_emp",id_emp) 
 
              };
-            DataTable datos = bd.Select(proc + "consultas", param, out error);
+            DataTable datos = bd.Select(proc + "consultas", param, ref error);
             return Request.CreateResponse(HttpStatusCode.OK, datos);
         }
         
@@ -106,7 +106,7 @@ namespace Edificar10.Controllers.EDI
                   //siempre
                   new SqlParameter("@retorno",SqlDbType.Int){Direction=ParameterDirection.Output}
                  };
-                bd.Update(proc + "actualizar", param, out error);
+                bd.Update(proc + "actualizar", param, ref error);
                 string Resultado = param[42].Value + "";
                 return Resultado;
             }
@@ -121,7 +121,7 @@ namespace Edificar10.Controllers.EDI
                  new SqlParameter("@id_emp",id_emp)
 
             };
-            bd.Delete(proc + "eliminar", param, out error);
+            bd.Delete(proc + "eliminar", param, ref error);
             return "";
         }
 
@@ -135,7 +135,7 @@ namespace Edificar10.Controllers.EDI
                  new SqlParameter("@id_emp",id_emp)
 
              };
-            DataTable datos = bd.Select(proc + "consultas", param, out error);
+            DataTable datos = bd.Select(proc + "consultas", param, ref error);
 
             string filas = "";
 
@@ -205,7 +205,7 @@ namespace Edificar10.Controllers.EDI
              };
 
 
-                bd.Update(proc + "ciiu_actualizar", param, out error);
+                bd.Update(proc + "ciiu_actualizar", param, ref error);
 
 
 
@@ -237,7 +237,7 @@ namespace Edificar10.Controllers.EDI
 
              };
 
-                bd.Update(proc + "clases_actualizar", param, out error);
+                bd.Update(proc + "clases_actualizar", param, ref error);
 
 
 
@@ -269,7 +269,7 @@ namespace Edificar10.Controllers.EDI
                   
 
              };
-                bd.Update(proc + "dsctos_actualizar", param, out error);
+                bd.Update(proc + "dsctos_actualizar", param, ref error);
 
                 return "";
             }
@@ -298,7 +298,7 @@ namespace Edificar10.Controllers.EDI
                   new SqlParameter("@id_emp",id_emp),
              };
 
-                bd.Update(proc + "pagos_actualizar", param, out error);
+                bd.Update(proc + "pagos_actualizar", param, ref error);
                 return "";
             }
             catch (Exception e)
@@ -324,7 +324,7 @@ namespace Edificar10.Controllers.EDI
                   new SqlParameter("@id_emp",id_emp),
 
              };
-                bd.Update(proc + "grupos_actualizar", param, out error);
+                bd.Update(proc + "grupos_actualizar", param, ref error);
                 return "";
             }
             catch (Exception e)

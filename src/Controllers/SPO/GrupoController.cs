@@ -24,7 +24,7 @@ namespace Edificar10.Controllers.SPO
                   new SqlParameter("@id_emp",id)
 
              };
-            DataTable datos = bd.Select(proc + "consulta", param, out error);
+            DataTable datos = bd.Select(proc + "consulta", param, ref error);
             return Request.CreateResponse(HttpStatusCode.OK, datos);
         }
 
@@ -50,7 +50,7 @@ namespace Edificar10.Controllers.SPO
                   //siempre
                   new SqlParameter("@retorno",SqlDbType.Int){Direction=ParameterDirection.Output}
                  };
-                bd.Update(proc + "actualizar", param, out error);
+                bd.Update(proc + "actualizar", param, ref error);
                 string Resultado = param[6].Value + "";
                 return Resultado;
             }
@@ -65,7 +65,7 @@ namespace Edificar10.Controllers.SPO
                  new SqlParameter("@id_emp",id_emp),
                  new SqlParameter("@cod_linea",SqlDbType.Char,5){Direction=ParameterDirection.Output}
                   };
-            bd.Delete(proc + "delete", param, out error);
+            bd.Delete(proc + "delete", param, ref error);
             string Resultado = param[2].Value + "";
             if (Resultado.Trim() != "")
             {

@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="Edificar10.WebApiApplication" Language="C#" %>

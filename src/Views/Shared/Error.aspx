@@ -1,0 +1,6 @@
+<%@ Page Language="C#" Inherits="System.Web.Mvc.ViewPage" %>
+<!DOCTYPE html>
+<html>
+<head><title>Error</title></head>
+<body><h1>Error.</h1><h2>An error occurred while processing your request.</h2></body>
+</html>
