@@ -37,7 +37,7 @@ base() {
   if [ ! -f "$data/pg/PG_VERSION" ]; then
     comopg $pgbin/initdb -D "$data/pg" -U postgres --auth=trust -E UTF8 --locale=C.UTF-8 >/dev/null
   fi
-  comopg $pgbin/pg_ctl -D "$data/pg" -l "$data/pg.log" -w \
+  comopg $pgbin/pg_ctl -D "$data/pg" status >/dev/null || comopg $pgbin/pg_ctl -D "$data/pg" -l "$data/pg.log" -w \
     -o "-c listen_addresses=127.0.0.1 -p $pgport -k $data" start >/dev/null
   [ "${1:-}" = nueva ] && sqlpg -c "drop database if exists backend"
   if [ -z "$(sqlpg -tAc "select 1 from pg_roles where rolname = 'backend'")" ]; then
@@ -78,6 +78,8 @@ http {
   }
 }
 NGINX
+  # Already running: the build and the functions are new, the site picks the build up itself.
+  [ -f "$data/fastcgi.pid" ] && kill -0 "$(cat "$data/fastcgi.pid")" 2>/dev/null && return 0
   nohup fastcgi-mono-server4 /applications=/:"$root/src/" /socket=tcp:127.0.0.1:$fcgiport \
     > "$data/fastcgi.log" 2>&1 &
   echo $! > "$data/fastcgi.pid"

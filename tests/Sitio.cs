@@ -3,6 +3,7 @@ using System.Net.Http;
 using System.Net.Http.Json;
 using System.Text.Json;
 using System.Threading.Tasks;
+using Npgsql;
 
 // Calls the running site at SITE_URL, as a client of the API would.
 public static class Sitio
@@ -31,4 +32,18 @@ public static class Sitio
 
     public static async Task<int> NuevaObra(int id_emp, string cod_obra = "001") =>
         int.Parse((await Post("api/Centro/Post", new { id_obra = 0, id_emp, cod_obra, nom_obra = "Obra " + cod_obra, fecpro = "2026-01-15" })).GetString());
+}
+
+// Reads a job's result from the database where no action reads it back.
+public static class Base
+{
+    public static async Task<object> Valor(string sql, params object[] valores)
+    {
+        await using var con = new NpgsqlConnection(Environment.GetEnvironmentVariable("DB_CONNECTION")
+            ?? "Host=127.0.0.1;Port=5433;Database=backend;Username=backend;Password=backend");
+        await con.OpenAsync();
+        await using var cmd = new NpgsqlCommand(sql, con);
+        foreach (var valor in valores) cmd.Parameters.Add(new NpgsqlParameter { Value = valor });
+        return await cmd.ExecuteScalarAsync();
+    }
 }
