@@ -86,14 +86,15 @@ begin
     porpre, concant, concant2, concant3, concant4, concant5, obrasoc, autoriza, autoriza2, incdes,
     inciva, obrcon, obrurb, vis, noaiva, noades, manaiu, opcred, estado, tipobr, cap, predis,
     observa2, protocolo, color, acta, fiducia, chkhistorico, chkdevolucion, capbaja, reteiva,
-    temporal, comparativo, vcomparativo, comparativo2, id_proyecto)
+    temporal, comparativo, vcomparativo, comparativo2, id_proyecto, programa)
   select id_empD, cod_obraD, nom_obraD, codusu, c.grupo, c.direcc, c.id_propietario, c.observa, c.ciudad, c.codcu, c.auxiliar, c.bodega,
     c.codbog, c.fecpro, c.dias, c.porpre, c.concant, c.concant2, c.concant3, c.concant4, c.concant5,
     c.obrasoc, c.autoriza, c.autoriza2, c.incdes, c.inciva, c.obrcon, c.obrurb, c.vis, c.noaiva,
     c.noades, c.manaiu, c.opcred, c.estado, c.tipobr, c.cap, c.predis, c.observa2, c.protocolo,
     c.color, c.acta, c.fiducia, c.chkhistorico, c.chkdevolucion, c.capbaja, c.reteiva, c.temporal,
-    c.comparativo, c.vcomparativo, c.comparativo2, c.id_proyecto
+    c.comparativo, c.vcomparativo, c.comparativo2, c.id_proyecto, c.programa
   from centros c where c.id_obra = id_obraO and c.id_emp = id_emp
   returning centros.id_obra into retorno;
+  perform spo_obra_copiar(id_obraO, retorno);
   retorno := coalesce(retorno, 0);
 end $$ language plpgsql;

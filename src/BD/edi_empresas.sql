@@ -60,3 +60,28 @@ begin
   delete from empresas t where t.id_emp = id_emp;
   retorno := case when found then 1 else 0 end;
 end $$ language plpgsql;
+
+-- Copies into company id_empD, from the company that its id_unica names, the groups, lines,
+-- incidences and indirect costs (with what they apply over) whose code it lacks, and the base
+-- centro's rows (spo_obra_copiar). retorno: 1, or 0 when id_unica names no other company
+create function proc_edi_empresas_copiar(id_empD integer, codusu text, out retorno integer) as $$
+#variable_conflict use_variable
+declare
+  o integer;
+begin
+  select e.id_unica into o from empresas e where e.id_emp = id_empD and e.id_unica <> id_empD;
+  retorno := case when o is null then 0 else 1 end;
+  insert into grupos (id_emp, cod_grupo, nom_grupo, tipo, codusu)
+  select id_empD, g.cod_grupo, g.nom_grupo, g.tipo, codusu from grupos g where g.id_emp = o on conflict do nothing;
+  insert into lineas (id_emp, cod_linea, nom_linea, cod_grupo, codusu)
+  select id_empD, l.cod_linea, l.nom_linea, l.cod_grupo, codusu from lineas l where l.id_emp = o on conflict do nothing;
+  insert into incidencias (id_emp, codinc, nominc, codusu)
+  select id_empD, i.codinc, i.nominc, codusu from incidencias i where i.id_emp = o on conflict do nothing;
+  insert into indirectos (id_emp, codnov, nomnov, tipnov, valnov, forope, codusu)
+  select id_empD, i.codnov, i.nomnov, i.tipnov, i.valnov, i.forope, codusu
+  from indirectos i where i.id_emp = o on conflict do nothing;
+  insert into indirectos_det (id_emp, codnov, novapl, codusu)
+  select id_empD, d.codnov, d.novapl, codusu from indirectos_det d where d.id_emp = o on conflict do nothing;
+  perform spo_obra_copiar((select c.id_obra from centros c where c.id_emp = o and c.cod_obra = '000'),
+    (select c.id_obra from centros c where c.id_emp = id_empD and c.cod_obra = '000'));
+end $$ language plpgsql;

@@ -56,6 +56,8 @@ namespace Edificar10.Controllers.EDI
                 Parametros[5] = new SqlParameter("@tipobr", tipobr);
                 Parametros[6] = new SqlParameter("@id_obra", id_obra);
                 Parametros[7] = new SqlParameter("@id_emp", id_emp);
+                Parametros[8] = new SqlParameter("@retorno", SqlDbType.Int);
+                Parametros[8].Direction = ParameterDirection.Output;
                 bd.Update(proc + "centro_update", Parametros, ref error);
                 string retorno = Parametros[8].Value + "";
                 return retorno;
