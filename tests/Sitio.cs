@@ -20,7 +20,7 @@ public static class Sitio
         var respuesta = await Http.SendAsync(pedido);
         string texto = await respuesta.Content.ReadAsStringAsync();
         if (!respuesta.IsSuccessStatusCode) throw new Exception($"{metodo} {ruta}: {(int)respuesta.StatusCode} {texto}");
-        return JsonDocument.Parse(texto).RootElement;
+        return texto.Length == 0 ? default : JsonDocument.Parse(texto).RootElement;
     }
 
     public static Task<JsonElement> Get(string ruta) => Pedir(HttpMethod.Get, ruta);

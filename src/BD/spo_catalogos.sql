@@ -1,7 +1,8 @@
 set search_path = proc, public;
 
 -- Copies the per-work rows of work origen (resources, phases, currencies, crews, indirect costs and
--- their detail lines) into work destino; what destino has under the same code stays as it is.
+-- their detail lines, chapters, fronts, APUs and their items) into work destino; what destino has
+-- under the same code stays as it is.
 create function spo_obra_copiar(origen integer, destino integer) returns void as $$
 #variable_conflict use_variable
 begin
@@ -24,6 +25,16 @@ begin
     i.porcentaje, i.factor, i.codusu
   from indirectos_centro_det i join centros d on d.id_obra = destino where i.id_obra = origen
   on conflict do nothing;
+  insert into capitulos (id_emp, id_obra, cod_capitulo, nom_capitulo, tipo, codusu)
+  select d.id_emp, d.id_obra, c.cod_capitulo, c.nom_capitulo, c.tipo, c.codusu
+  from capitulos c join centros d on d.id_obra = destino where c.id_obra = origen order by c.cod_capitulo
+  on conflict do nothing;
+  insert into frentes (id_emp, id_obra, cod_frente, nom_frente, canfre, canfre2, canfre3, area, area2, area3, codusu)
+  select d.id_emp, d.id_obra, f.cod_frente, f.nom_frente, f.canfre, f.canfre2, f.canfre3, f.area, f.area2,
+    f.area3, f.codusu
+  from frentes f join centros d on d.id_obra = destino where f.id_obra = origen order by f.cod_frente
+  on conflict do nothing;
+  perform spo_apus_copia(array(select a.id_apu from apus a where a.id_obra = origen), destino, null, null);
 end $$ language plpgsql;
 
 -- the phases of every work of the company

@@ -74,12 +74,18 @@ begin
   retorno := case when found then 1 else 0 end;
 end $$ language plpgsql;
 
--- cod_apu: the APU whose item uses the resource, which is then kept (that check comes with the APU tables)
+-- cod_apu: the APU (the first by code) whose item uses the resource, which is then kept
 create function proc_spo_recursos_eliminar(id_recurso integer, id_obra integer, id_emp integer,
   out cod_apu text) as $$
 #variable_conflict use_variable
 begin
-  delete from recursos r where r.id_recurso = id_recurso and r.id_obra = id_obra and r.id_emp = id_emp;
+  select a.cod_apu into cod_apu from recursos r join apu_items i on i.id_obra = r.id_obra
+      and i.codcom = r.cod_recurso and i.tipcom <> 'A' join apus a on a.id_apu = i.id_apu
+    where r.id_recurso = id_recurso and r.id_obra = id_obra and r.id_emp = id_emp
+    order by a.cod_apu limit 1;
+  if cod_apu is null then
+    delete from recursos r where r.id_recurso = id_recurso and r.id_obra = id_obra and r.id_emp = id_emp;
+  end if;
 end $$ language plpgsql;
 
 -- opcion 1: marks (estado true) or unmarks the resource id_recurso; any other: every resource of the work
@@ -113,14 +119,22 @@ begin
   where r.id_obra = id_obra and r.id_emp = id_emp and spo_recurso_elegido(opcion, opcion_valor, r);
 end $$ language plpgsql;
 
--- opcion 1: deletes the work's marked resources; any other: all of them. msj will list those kept
--- because an APU item uses them, once the APU tables exist
+-- opcion 1: deletes the work's marked resources; any other: all of them. Those that an APU item uses
+-- are kept, and msj names each with the first APU (by code) that uses it; empty when all went
 create function proc_spo_recursos_eliminar_opc(opcion text, id_obra integer, id_emp integer,
   codusu text, out msj text) as $$
 #variable_conflict use_variable
 begin
-  delete from recursos r where r.id_obra = id_obra and r.id_emp = id_emp and (opcion <> '1' or r.marrec);
-  msj := '';
+  select string_agg(u.cod_recurso || ' (APU ' || u.cod_apu || ')', ', ' order by u.cod_recurso) into msj
+  from (select distinct on (r.cod_recurso) r.cod_recurso, a.cod_apu from recursos r
+      join apu_items i on i.id_obra = r.id_obra and i.codcom = r.cod_recurso and i.tipcom <> 'A'
+      join apus a on a.id_apu = i.id_apu
+    where r.id_obra = id_obra and r.id_emp = id_emp and (opcion <> '1' or r.marrec)
+    order by r.cod_recurso, a.cod_apu) u;
+  delete from recursos r where r.id_obra = id_obra and r.id_emp = id_emp and (opcion <> '1' or r.marrec)
+    and not exists (select 1 from apu_items i where i.id_obra = r.id_obra and i.codcom = r.cod_recurso
+      and i.tipcom <> 'A');
+  msj := case when msj is null then '' else 'No eliminados, los usa un APU: ' || msj end;
 end $$ language plpgsql;
 
 -- copies into the work the company's base resources whose code it lacks
