@@ -1,12 +1,13 @@
 set search_path = proc, public;
 
--- the items of APU id_apu by type and code; an APU's items are the same in every activity that uses
--- it, so id_actividad and opcion choose nothing
+-- the items of APU id_apu by type and code, or when id_actividad names an activity, of its APU; opcion
+-- chooses nothing
 create function proc_spo_apu_items_consulta(id_apu integer, id_actividad integer, id_obra integer,
   id_emp integer, opcion text) returns setof apu_items as $$
 #variable_conflict use_variable
 begin
-  return query select * from apu_items i where i.id_apu = id_apu and i.id_obra = id_obra and i.id_emp = id_emp
+  return query select * from apu_items i where i.id_obra = id_obra and i.id_emp = id_emp
+    and i.id_apu = coalesce((select t.id_apu from actividades t where t.id_actividad = id_actividad), id_apu)
     order by i.tipcom, i.codcom;
 end $$ language plpgsql;
 

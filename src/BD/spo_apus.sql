@@ -201,24 +201,26 @@ begin
   retorno := case when found then 1 else 0 end;
 end $$ language plpgsql;
 
--- validar 1: refused while an item of the work uses the APU as a sub-analysis (type A).
--- retorno: 1 when deleted, 0 otherwise
+-- validar 1: refused while an item of the work uses the APU as a sub-analysis (type A) or an activity
+-- uses it; otherwise its activities go with it. retorno: 1 when deleted, 0 otherwise
 create function proc_spo_apus_eliminar(id_apu integer, id_obra integer, id_emp integer, validar integer,
   out retorno integer) as $$
 #variable_conflict use_variable
 begin
   delete from apus a where a.id_apu = id_apu and a.id_obra = id_obra and a.id_emp = id_emp
     and (validar is distinct from 1 or not exists (select 1 from apu_items i
-      where i.id_obra = a.id_obra and i.tipcom = 'A' and i.codcom = a.cod_apu));
+      where i.id_obra = a.id_obra and i.tipcom = 'A' and i.codcom = a.cod_apu)
+      and not exists (select 1 from actividades t where t.id_apu = a.id_apu));
   retorno := case when found then 1 else 0 end;
 end $$ language plpgsql;
 
--- deletes the work's APUs that no item of the work uses as a sub-analysis
+-- deletes the work's APUs that no item of the work uses as a sub-analysis and no activity uses
 create function proc_spo_apus_eliminarSinUso(id_obra integer, id_emp integer, codusu text) returns void as $$
 #variable_conflict use_variable
 begin
   delete from apus a where a.id_obra = id_obra and a.id_emp = id_emp
-    and not exists (select 1 from apu_items i where i.id_obra = a.id_obra and i.tipcom = 'A' and i.codcom = a.cod_apu);
+    and not exists (select 1 from apu_items i where i.id_obra = a.id_obra and i.tipcom = 'A' and i.codcom = a.cod_apu)
+    and not exists (select 1 from actividades t where t.id_apu = a.id_apu);
 end $$ language plpgsql;
 
 -- marks (marca true) or unmarks, opcion 1: the APU id_apu; 2: all of the work's; 3: those whose codes

@@ -63,18 +63,23 @@ begin
   on conflict do nothing;
 end $$ language plpgsql;
 
--- makes the chapter's copy cod_capituloD nom_capituloD (type kept) in the work; fronts id_frenteO and
--- id_frenteD only concern the activities that hang from a chapter in a front, which come later.
+-- makes the chapter's copy cod_capituloD nom_capituloD (type kept) in the work, and into it a copy of
+-- the chapter's activities of front id_frenteO (0: those without front) in front id_frenteD (0: their own).
 -- retorno: 1 when made; 0 when there is no chapter id_capitulo or the work has code cod_capituloD
 create function proc_spo_capitulos_clonar(id_capitulo integer, cod_capituloD text, nom_capituloD text,
   id_frenteO integer, id_frenteD integer, id_obra integer, id_emp integer, out retorno integer) as $$
 #variable_conflict use_variable
+declare
+  n integer;
 begin
   insert into capitulos (id_emp, id_obra, cod_capitulo, nom_capitulo, tipo, codusu)
   select c.id_emp, c.id_obra, cod_capituloD, nom_capituloD, c.tipo, c.codusu from capitulos c
   where c.id_capitulo = id_capitulo and c.id_obra = id_obra and c.id_emp = id_emp
-  on conflict do nothing;
-  retorno := case when found then 1 else 0 end;
+  on conflict do nothing returning capitulos.id_capitulo into n;
+  retorno := case when n is null then 0 else 1 end;
+  perform spo_actividades_copia(array(select t.id_actividad from actividades t where n is not null
+    and t.id_capitulo = id_capitulo and t.id_frente is not distinct from nullif(id_frenteO, 0)),
+    id_obra, n, nullif(id_frenteD, 0), null, null);
 end $$ language plpgsql;
 
 create function proc_spo_frentes_select(id_obra integer, id_emp integer) returns setof frentes as $$
@@ -103,26 +108,32 @@ begin
   retorno := case when found then 1 else 0 end;
 end $$ language plpgsql;
 
--- retorno: 1 when deleted, 0 when there was none; no chapter or APU hangs from a front, so opcion
--- (what goes with its activities) changes nothing yet
+-- opcion 1: the front's activities go with it; any other: they stay, without front.
+-- retorno: 1 when deleted, 0 when there was none
 create function proc_spo_frentes_eliminar(id_frente integer, id_obra integer, id_emp integer, codusu text,
   opcion text, out retorno integer) as $$
 #variable_conflict use_variable
 begin
+  delete from actividades t where opcion = '1' and t.id_frente = id_frente and t.id_obra = id_obra;
   delete from frentes f where f.id_frente = id_frente and f.id_obra = id_obra and f.id_emp = id_emp;
   retorno := case when found then 1 else 0 end;
 end $$ language plpgsql;
 
--- makes the front's copy cod_frenteD nom_frenteD with its quantities and areas.
+-- makes the front's copy cod_frenteD nom_frenteD with its quantities and areas, and a copy of the
+-- activities that hang from it.
 -- retorno: 1 when made; 0 when there is no front id_frente or the work has code cod_frenteD
 create function proc_spo_frentes_clonar(cod_frenteD text, nom_frenteD text, codusu text, id_frente integer,
   id_obra integer, id_emp integer, out retorno integer) as $$
 #variable_conflict use_variable
+declare
+  n integer;
 begin
   insert into frentes (id_emp, id_obra, cod_frente, nom_frente, canfre, canfre2, canfre3, area, area2, area3, codusu)
   select f.id_emp, f.id_obra, cod_frenteD, nom_frenteD, f.canfre, f.canfre2, f.canfre3, f.area, f.area2,
     f.area3, codusu
   from frentes f where f.id_frente = id_frente and f.id_obra = id_obra and f.id_emp = id_emp
-  on conflict do nothing;
-  retorno := case when found then 1 else 0 end;
+  on conflict do nothing returning frentes.id_frente into n;
+  retorno := case when n is null then 0 else 1 end;
+  perform spo_actividades_copia(array(select t.id_actividad from actividades t where n is not null
+    and t.id_frente = id_frente), id_obra, null, n, null, codusu);
 end $$ language plpgsql;

@@ -1,8 +1,8 @@
 set search_path = proc, public;
 
 -- Copies the per-work rows of work origen (resources, phases, currencies, crews, indirect costs and
--- their detail lines, chapters, fronts, APUs and their items) into work destino; what destino has
--- under the same code stays as it is.
+-- their detail lines, chapters, fronts, APUs and their items, and the budget's rows, as
+-- spo_presupuesto_copiar says) into work destino; what destino has under the same code stays as it is.
 create function spo_obra_copiar(origen integer, destino integer) returns void as $$
 #variable_conflict use_variable
 begin
@@ -35,6 +35,7 @@ begin
   from frentes f join centros d on d.id_obra = destino where f.id_obra = origen order by f.cod_frente
   on conflict do nothing;
   perform spo_apus_copia(array(select a.id_apu from apus a where a.id_obra = origen), destino, null, null);
+  perform spo_presupuesto_copiar(origen, destino);
 end $$ language plpgsql;
 
 -- the phases of every work of the company
