@@ -28,17 +28,27 @@ instalar() {
   fi
 }
 
-comopg() { if [ "$(id -u)" = 0 ]; then runuser -u postgres -- env "PGOPTIONS=${PGOPTIONS:-}" "$@"; else "$@"; fi; }
-sqlpg() { comopg $pgbin/psql -q -h 127.0.0.1 -p $pgport -U postgres -v ON_ERROR_STOP=1 "$@"; }
+comopg() { if [ "$(id -u)" = 0 ]; then (cd / && runuser -u postgres -- "$@"); else "$@"; fi; }
+sqlpg() { PGOPTIONS="-c client_min_messages=warning" $pgbin/psql -q -h 127.0.0.1 -p $pgport -U postgres -v ON_ERROR_STOP=1 "$@"; }
+
+# PostgreSQL's folder (cluster in pg/, socket, log): .data/, unless postgres cannot reach the clone
+# (one under /root, say), when it is a folder of /var/tmp named after the clone.
+pgdir=$data
+lugarpg() {
+  mkdir -p "$data"
+  if [ "$(id -u)" = 0 ]; then
+    runuser -u postgres -- test -x "$data" || pgdir=/var/tmp/backend-pg-$(printf %s "$root" | md5sum | cut -c1-8)
+    mkdir -p "$pgdir" && chown postgres "$pgdir"
+  fi
+}
 
 base() {
-  mkdir -p "$data"
-  [ "$(id -u)" = 0 ] && chown postgres "$data"
-  if [ ! -f "$data/pg/PG_VERSION" ]; then
-    comopg $pgbin/initdb -D "$data/pg" -U postgres --auth=trust -E UTF8 --locale=C.UTF-8 >/dev/null
+  lugarpg
+  if [ ! -f "$pgdir/pg/PG_VERSION" ]; then
+    comopg $pgbin/initdb -D "$pgdir/pg" -U postgres --auth=trust -E UTF8 --locale=C.UTF-8 >/dev/null
   fi
-  comopg $pgbin/pg_ctl -D "$data/pg" status >/dev/null || comopg $pgbin/pg_ctl -D "$data/pg" -l "$data/pg.log" -w \
-    -o "-c listen_addresses=127.0.0.1 -p $pgport -k $data" start >/dev/null
+  comopg $pgbin/pg_ctl -D "$pgdir/pg" status >/dev/null || comopg $pgbin/pg_ctl -D "$pgdir/pg" -l "$pgdir/pg.log" -w \
+    -o "-c listen_addresses=127.0.0.1 -p $pgport -k $pgdir" start >/dev/null
   [ "${1:-}" = nueva ] && sqlpg -c "drop database if exists backend"
   if [ -z "$(sqlpg -tAc "select 1 from pg_roles where rolname = 'backend'")" ]; then
     sqlpg -c "create role backend login password 'backend'"
@@ -48,7 +58,7 @@ base() {
   fi
   # Tables are kept; the functions are made anew in schema proc at each start.
   for f in "$root"/src/BD/*.sql; do
-    PGOPTIONS="-c client_min_messages=warning" comopg $pgbin/psql -q -h 127.0.0.1 -p $pgport -U backend -d backend -v ON_ERROR_STOP=1 -f "$f" >/dev/null
+    sqlpg -U backend -d backend -f "$f" >/dev/null
   done
 }
 
@@ -104,7 +114,8 @@ stop() {
   [ -f "$data/nginx.pid" ] && /usr/sbin/nginx -c "$data/nginx.conf" -p "$data" -s quit 2>/dev/null || true
   [ -f "$data/fastcgi.pid" ] && kill "$(cat "$data/fastcgi.pid")" 2>/dev/null || true
   rm -f "$data/fastcgi.pid"
-  [ -f "$data/pg/postmaster.pid" ] && comopg $pgbin/pg_ctl -D "$data/pg" -w stop >/dev/null || true
+  [ -d "$data" ] && lugarpg
+  [ -f "$pgdir/pg/postmaster.pid" ] && comopg $pgbin/pg_ctl -D "$pgdir/pg" -w stop >/dev/null || true
 }
 
 case "${1:-}" in
