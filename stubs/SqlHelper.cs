@@ -37,9 +37,9 @@ namespace Microsoft.ApplicationBlocks.Data
                     using (var lector = cmd.ExecuteReader())
                         if (lector.FieldCount != 1 || lector.GetDataTypeName(0) != "void") tabla.Load(lector);
                 }
-                catch (PostgresException ex)
+                catch (NpgsqlException ex)
                 {
-                    throw Error(ex.MessageText);
+                    throw Error((ex as PostgresException)?.MessageText ?? ex.Message);
                 }
             }
             foreach (SqlParameter p in commandParameters ?? new SqlParameter[0])
