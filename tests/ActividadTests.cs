@@ -44,7 +44,9 @@ public class ActividadTests
         await Recursos(emp, obra, "M C 10");
         await Recursos(emp, dest, "M C 15");
         await Nuevo(emp, obra, "1", "M C 2 10");
-        await Sitio.Post("api/Actividad/guardarActividades", new[] { new { id_obraO = obra, id_obra = dest, id_emp = emp, cod_apu = "1", cod_capitulo = "01", canana = 2, preana = 20 } });
+        var a = new { id_obraO = obra, id_obra = dest, id_emp = emp, cod_apu = "1", cod_capitulo = "01", canana = 2, preana = 20 };
+        Assert.Equal("", (await Sitio.Post("api/Actividad/guardarActividades", new[] { a })).GetString());
+        Assert.Equal("0", (await Sitio.Post("api/Actividad/guardarActividades", new[] { a with { cod_apu = "9" }, a })).GetString());
         Assert.Equal("1=30", await Precios(dest));
         Assert.Equal("1 40.0", await Ver($"api/Actividad/Get?opc={Q(dest, emp)}", "cod_alterno") + " " + await Ver($"api/Actividad/Get?opc={Q(dest, emp)}", "cosana"));
     }

@@ -28,10 +28,10 @@ public class CentroTests
     }
 
     [Fact]
-    public async Task Un_error_de_la_base_de_datos_no_guarda_y_responde_vacio()
+    public async Task Un_error_de_la_base_de_datos_no_guarda_y_responde_0()
     {
         int emp = await Sitio.NuevaEmpresa();
-        Assert.Equal("", (await Sitio.Post("api/Centro/Post", new { id_obra = 0, id_emp = emp, cod_obra = "011", fecpro = "no es fecha" })).GetString());
+        Assert.Equal("0", (await Sitio.Post("api/Centro/Post", new { id_obra = 0, id_emp = emp, cod_obra = "011", fecpro = "no es fecha" })).GetString());
         Assert.Single((await Sitio.Get($"api/Centro/Get/{emp}")).EnumerateArray());
     }
 

@@ -57,9 +57,10 @@ public class RecursoTests
         await G($"Trasladar?opcion=3&valor=E{q}");
         Assert.Equal("A,B B", await Ver(w1, emp) + " " + await Ver(w2, emp));
         await P($"Copiar_Recurso?tipo=M&cod_recurso=A{q}");
-        await G($"Marcar?estado=1&opcion=1&codusu=ADM&id_recurso={(await Lista(w2, emp))[0].GetProperty("id_recurso")}{w}");
-        await P($"Clonar?id_recurso=0{w}");
-        Assert.Equal("A,AC,B", await Ver(w2, emp));
+        var l = await Lista(w2, emp);
+        await G($"Marcar?estado=1&opcion=1&codusu=ADM&id_recurso={l[0].GetProperty("id_recurso")}{w}");
+        await P($"Clonar?id_recurso={l[1].GetProperty("id_recurso")}{w}");
+        Assert.Equal("A,B,BC", await Ver(w2, emp));
     }
 
     [Fact]

@@ -32,6 +32,7 @@ namespace Edificar10.BD
             catch (SqlException ex)
             {
                 error = ex.Message;
+                throw;
             }
         }
         public void Delete(string procedimiento, SqlParameter[] Parametros, ref string error)
@@ -43,6 +44,7 @@ namespace Edificar10.BD
             catch (SqlException ex)
             {
                 error = ex.Message;
+                throw;
             }
 
         }
@@ -74,6 +76,7 @@ namespace Edificar10.BD
             catch (SqlException ex)
             {
                 error = ex.Message;
+                throw;
             }
         }
         public void Delete(string procedimiento, SqlParameter[] Parametros, ref string error)
@@ -85,6 +88,7 @@ namespace Edificar10.BD
             catch (SqlException ex)
             {
                 error = ex.Message;
+                throw;
             }
 
         }

@@ -164,12 +164,12 @@ begin
     and r.id_emp = id_emp and r.tipo = tipo and r.cod_recurso = cod_recurso), id_obraD, codusu, '');
 end $$ language plpgsql;
 
--- clones each marked resource of the work under its code followed by "C", unless that code exists
-create function proc_spo_recursos_clonar(id_obra integer, id_emp integer) returns void as $$
+-- clones the work's resource id_recurso under its code followed by "C", unless that code exists
+create function proc_spo_recursos_clonar(id_obra integer, id_emp integer, id_recurso integer) returns void as $$
 #variable_conflict use_variable
 begin
   perform spo_recursos_copia(array(select r.id_recurso from recursos r where r.id_obra = id_obra
-    and r.id_emp = id_emp and r.marrec), id_obra, null, 'C');
+    and r.id_emp = id_emp and r.id_recurso = id_recurso), id_obra, null, 'C');
 end $$ language plpgsql;
 
 -- choice 1: every resource of the work takes the prices (preuni, prebas, preunialt) of the base

@@ -120,7 +120,7 @@ namespace Edificar10.Controllers.SPO
                 {
                     actividad.cod_alterno = actividad.cod_apu;
                 }
-                Post(actividad);
+                if (Post(actividad) == "0") return "0";
                 AC.ActualizarPrecios(actividad.cod_apu, actividad.id_apu + "", actividad.id_obra.ToString(), actividad.id_emp.ToString());
             }
             return "";

@@ -138,7 +138,10 @@ namespace Edificar10.Controllers.SPO
                 {
                     Edificar10.Models.Apu apu = analisis[i];
                     string resp = Agrupadores(apu, "9");
-                    respuesta++;
+                    if (resp != "0")
+                    {
+                        respuesta++;
+                    }
                 }
 
                 return respuesta;
@@ -321,6 +324,8 @@ namespace Edificar10.Controllers.SPO
                 paramOut[3] = new SqlParameter("@id_emp", id_emp);
                 paramOut[4] = new SqlParameter("@retorno", SqlDbType.Decimal);
                 paramOut[4].Direction = ParameterDirection.Output;
+                paramOut[4].Precision = 18;
+                paramOut[4].Scale = 2;
 
                 bd.Update(proc + "subanalisis", paramOut, ref error);
 
@@ -450,7 +455,8 @@ namespace Edificar10.Controllers.SPO
                     cod_apu = table.Rows[i]["codcom"].ToString();
                     cod_capitulo = table.Rows[i]["cod_capitulo"].ToString();
 
-                    CopiarTodo(cod_apu, cod_capitulo, id_apu, id_obra, id_obraDest, id_emp, id_emp, codusu);
+                    retorno = CopiarTodo(cod_apu, cod_capitulo, id_apu, id_obra, id_obraDest, id_emp, id_emp, codusu);
+                    if (retorno == "0") salir--;
 
                 }
             }

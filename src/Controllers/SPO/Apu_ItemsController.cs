@@ -79,12 +79,12 @@ namespace Edificar10.Controllers.SPO
                     var item = Apu_items[i];
                     decimal pti = 0;
 
-                    decimal cancom = convertirDecimal("0" + item.cancom);
-                    decimal prebas = convertirDecimal("0" + item.prebas);
-                    decimal preuni = convertirDecimal("0" + item.preuni);
-                    decimal rendim = convertirDecimal("0" + item.rendim);
-                    decimal distra = convertirDecimal("0" + item.distra);
-                    decimal porapl = convertirDecimal("0" + item.porapl);
+                    decimal cancom = convertirDecimal("" + item.cancom);
+                    decimal prebas = convertirDecimal("" + item.prebas);
+                    decimal preuni = convertirDecimal("" + item.preuni);
+                    decimal rendim = convertirDecimal("" + item.rendim);
+                    decimal distra = convertirDecimal("" + item.distra);
+                    decimal porapl = convertirDecimal("" + item.porapl);
 
                     if (porapl > 0)
                     {
@@ -179,7 +179,7 @@ namespace Edificar10.Controllers.SPO
             }
             catch (Exception e)
             {
-                return;
+                throw;
             }
         }
 

@@ -28,11 +28,11 @@ namespace Edificar10.Controllers.SPO
         {
             if (opc == 1)
             {
-                Cuantificacion_Precios(id_obra, id_emp);
+                if (Cuantificacion_Precios(id_obra, id_emp) == "0") throw new HttpResponseException(HttpStatusCode.InternalServerError);
             }
             else
             {
-                Cuantificacion_Precios2(id_obra, id_emp);
+                if (Cuantificacion_Precios2(id_obra, id_emp) == "0") throw new HttpResponseException(HttpStatusCode.InternalServerError);
             }
             try
             {
@@ -43,6 +43,7 @@ namespace Edificar10.Controllers.SPO
             }
             catch (Exception e)
             {
+                throw;
             }
         }
 

@@ -214,9 +214,10 @@ namespace Edificar10.Controllers.SPO
 
         public string Clonar(string id_recurso, string id_obra, string id_emp)
         {
-            SqlParameter[] parametros = new SqlParameter[2];            
+            SqlParameter[] parametros = new SqlParameter[3];            
             parametros[0] = new SqlParameter("@id_obra", id_obra);
             parametros[1] = new SqlParameter("@id_emp", id_emp);
+            parametros[2] = new SqlParameter("@id_recurso", id_recurso);
                        
             bd.Update(proc + "clonar", parametros, ref error);
             return "";
