@@ -27,7 +27,7 @@ namespace Edificar10.BD
         {
             try
             {
-                DataSet retorno = SqlHelper.ExecuteDataset(SqlconString, CommandType.StoredProcedure, procedimiento, Parametros);
+                SqlHelper.ExecuteDataset(SqlconString, CommandType.StoredProcedure, procedimiento, Parametros);
             }
             catch (SqlException ex)
             {
@@ -39,7 +39,7 @@ namespace Edificar10.BD
         {
             try
             {
-                DataSet retorno = SqlHelper.ExecuteDataset(SqlconString, CommandType.StoredProcedure, procedimiento, Parametros);
+                SqlHelper.ExecuteDataset(SqlconString, CommandType.StoredProcedure, procedimiento, Parametros);
             }
             catch (SqlException ex)
             {
@@ -71,7 +71,7 @@ namespace Edificar10.BD
         {
             try
             {
-                DataSet retorno = SqlHelper.ExecuteDataset(SqlconString, CommandType.StoredProcedure, procedimiento, Parametros);
+                SqlHelper.ExecuteDataset(SqlconString, CommandType.StoredProcedure, procedimiento, Parametros);
             }
             catch (SqlException ex)
             {
@@ -83,7 +83,7 @@ namespace Edificar10.BD
         {
             try
             {
-                DataSet retorno = SqlHelper.ExecuteDataset(SqlconString, CommandType.StoredProcedure, procedimiento, Parametros);
+                SqlHelper.ExecuteDataset(SqlconString, CommandType.StoredProcedure, procedimiento, Parametros);
             }
             catch (SqlException ex)
             {

@@ -224,7 +224,7 @@ namespace Edificar10.Controllers.SPO
                 //Actualizacion
                 bd.Update(proc + "opciones", p, ref error);
 
-                return "" + "";
+                return "";
             }
             catch (Exception e)
             {
@@ -249,7 +249,7 @@ namespace Edificar10.Controllers.SPO
             bd.Update(proc + "consulta_campo", p, ref error);
 
             string r = "" + p[4].Value;
-            return r + "";
+            return r;
         }
 
         //Importar obra asociada

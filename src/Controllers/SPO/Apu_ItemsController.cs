@@ -112,7 +112,7 @@ namespace Edificar10.Controllers.SPO
                             {
                                 pti = prebas * cancom;
                             }
-                            string r = AC.Copiar(item.codcom, "", "0", item.id_obraO + "", item.id_obra + "", item.id_emp + "", item.codusu);
+                            AC.Copiar(item.codcom, "", "0", item.id_obraO + "", item.id_obra + "", item.id_emp + "", item.codusu);
                             break;
                         case "E":
                             if (rendim > 0)
@@ -286,9 +286,7 @@ namespace Edificar10.Controllers.SPO
 
             try
             {
-                {
-                    retorno = decimal.Parse(var);
-                }
+                retorno = decimal.Parse(var);
             }
             catch
             {

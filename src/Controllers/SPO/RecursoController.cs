@@ -46,7 +46,6 @@ namespace Edificar10.Controllers.SPO
         {
             try
             {
-                decimal factor = decimal.Parse("" + recurso.factor);
                 SqlParameter[] parametros = new SqlParameter[32];
 
                 parametros[0] = new SqlParameter("@tipo", recurso.tipo);
