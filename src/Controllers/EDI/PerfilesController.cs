@@ -83,11 +83,6 @@ namespace Edificar10.Controllers.EDI
         {
             try
             {
-                 
-                if (perfil.codperf == "B0")
-                {
-                    perfil.codperf = perfil.codperf ?? "";
-                }
                 SqlParameter[] param =
                {
                   new SqlParameter("@codperf",perfil.codperf),
