@@ -137,27 +137,27 @@ namespace Edificar10.Controllers.EDI
              };
             DataTable datos = bd.Select(proc + "consultas", param, ref error);
 
-            string filas = "";
+            string consecutivo = "";
 
             if (datos.Rows.Count > 0)
             {
-                filas = datos.Rows[0]["codpro"].ToString();
-                if (filas == "")
+                consecutivo = datos.Rows[0]["codpro"].ToString();
+                if (consecutivo == "")
                 {
-                    filas = "000001";
+                    consecutivo = "000001";
                 }
                 else
                 {
-                    filas = (int.Parse(filas) + 1).ToString().PadLeft(6,'0');
+                    consecutivo = (int.Parse(consecutivo) + 1).ToString().PadLeft(6,'0');
                 }
 
             }
             else
             {
-                filas = "000001";
+                consecutivo = "000001";
             }
 
-            return filas;
+            return consecutivo;
 
         }
 

@@ -246,7 +246,7 @@ namespace Edificar10.Controllers.SPO
 
         [AcceptVerbs("GET", "POST", "DELETE")]
         [ActionName("EliminarSinUso")]
-        public string EliminarSinUSo(string id_obra, string id_emp, string codusu)
+        public string EliminarSinUso(string id_obra, string id_emp, string codusu)
         {
 
             SqlParameter[] paramOut = new SqlParameter[3];

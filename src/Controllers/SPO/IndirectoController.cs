@@ -46,19 +46,19 @@ namespace Edificar10.Controllers.SPO
         }
 
         [AcceptVerbs("POST")]
-        public string Post(Indirecto Inc)
+        public string Post(Indirecto indirecto)
         {
             try
             {
                 SqlParameter[] paramOut = new SqlParameter[9];
-                paramOut[0] = new SqlParameter("@codnov", Inc.codnov);
-                paramOut[1] = new SqlParameter("@nomnov", Inc.nomnov);
-                paramOut[2] = new SqlParameter("@tipnov", Inc.tipnov);
-                paramOut[3] = new SqlParameter("@valnov", Inc.valnov);
-                paramOut[4] = new SqlParameter("@forope", Inc.forope);
-                paramOut[5] = new SqlParameter("@codusu", Inc.codusu);
-                paramOut[6] = new SqlParameter("@id_emp", Inc.id_emp);
-                paramOut[7] = new SqlParameter("@nuevo_reg", Inc.nuevo_reg);
+                paramOut[0] = new SqlParameter("@codnov", indirecto.codnov);
+                paramOut[1] = new SqlParameter("@nomnov", indirecto.nomnov);
+                paramOut[2] = new SqlParameter("@tipnov", indirecto.tipnov);
+                paramOut[3] = new SqlParameter("@valnov", indirecto.valnov);
+                paramOut[4] = new SqlParameter("@forope", indirecto.forope);
+                paramOut[5] = new SqlParameter("@codusu", indirecto.codusu);
+                paramOut[6] = new SqlParameter("@id_emp", indirecto.id_emp);
+                paramOut[7] = new SqlParameter("@nuevo_reg", indirecto.nuevo_reg);
                 paramOut[8] = new SqlParameter("@retorno", SqlDbType.Int);
                 paramOut[8].Direction = ParameterDirection.Output;
                 bd.Update(proc + "actualizar", paramOut, ref error);                
@@ -98,15 +98,15 @@ namespace Edificar10.Controllers.SPO
 
         [AcceptVerbs("POST")]
         [ActionName("AgregarDetalle")]
-        public string AgregarDetalle(Indirecto Inc)
+        public string AgregarDetalle(Indirecto indirecto)
         {
             try
             {
                 SqlParameter[] paramOut = new SqlParameter[4];
-                paramOut[0] = new SqlParameter("@codnov", Inc.codnov);
-                paramOut[1] = new SqlParameter("@novapl", Inc.novapl);
-                paramOut[2] = new SqlParameter("@codusu", Inc.codusu);
-                paramOut[3] = new SqlParameter("@id_emp", Inc.id_emp);
+                paramOut[0] = new SqlParameter("@codnov", indirecto.codnov);
+                paramOut[1] = new SqlParameter("@novapl", indirecto.novapl);
+                paramOut[2] = new SqlParameter("@codusu", indirecto.codusu);
+                paramOut[3] = new SqlParameter("@id_emp", indirecto.id_emp);
 
                 bd.Update(proc + "det_actualizar", paramOut, ref error);
 
@@ -133,17 +133,17 @@ namespace Edificar10.Controllers.SPO
         }
 
         //Actualiza el porcentaje de un indirecto para todos los centros de costo
-        public string Centro_Actualizar(Indirecto Inc)
+        public string Centro_Actualizar(Indirecto indirecto)
         {
             try
             {
                
                 SqlParameter[] paramOut = new SqlParameter[5];
-                paramOut[0] = new SqlParameter("@codnov", Inc.codnov);
-                paramOut[1] = new SqlParameter("@pornov", Inc.pornov);
-                paramOut[2] = new SqlParameter("@codusu", Inc.codusu);
-                paramOut[3] = new SqlParameter("@id_obra", Inc.id_obra);
-                paramOut[4] = new SqlParameter("@id_emp", Inc.id_emp);
+                paramOut[0] = new SqlParameter("@codnov", indirecto.codnov);
+                paramOut[1] = new SqlParameter("@pornov", indirecto.pornov);
+                paramOut[2] = new SqlParameter("@codusu", indirecto.codusu);
+                paramOut[3] = new SqlParameter("@id_obra", indirecto.id_obra);
+                paramOut[4] = new SqlParameter("@id_emp", indirecto.id_emp);
                
 
                 bd.Update(proc + "centro_actualizar", paramOut, ref error);
